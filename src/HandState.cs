@@ -1,0 +1,6 @@
+public enum HandState
+{
+    Resting,
+    Aiming,
+    Holding
+}
