@@ -144,6 +144,9 @@ public class ClimberController : MonoBehaviour
                 ? RequestCurrentCheckpointIndex.Invoke()
                 : -1;
 
+        // A correction still owed to a released hold is dropped with it.
+        _pendingGrabCorrection = Vector2.zero;
+
         // The hands are emptied after the mode changes, so they stop holding and draining before
         // the fall moves anything.
         LeftHand.ForceReleaseToRest();
@@ -195,8 +198,10 @@ public class ClimberController : MonoBehaviour
     private void RespawnAtCheckpoint()
     {
         Mode = PlayerMode.Grounded;
-        // Stamina is used here without a null check, unlike in ReachCheckpoint.
-        Stamina.RefillStamina();
+        if (Stamina != null)
+        {
+            Stamina.RefillStamina();
+        }
 
         LeftHand.ForceReleaseToRest();
         RightHand.ForceReleaseToRest();

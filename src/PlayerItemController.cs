@@ -129,9 +129,10 @@ public class PlayerItemController : MonoBehaviour
             return false;
         }
 
-        // Non-helmet counts here must be above 0 because HasItem checked it. For the helmet,
-        // HasItem can be true while no key exists, so the decrement would throw.
-        ItemCounts[type]--;
+        // Non-helmet counts here must be above 0 because HasItem checked it; the helmet has no
+        // count.
+        if (type != ItemType.Helma)
+            ItemCounts[type]--;
 
         UseItem(type);
 
@@ -142,7 +143,7 @@ public class PlayerItemController : MonoBehaviour
         {
             // The slot is hidden when the last one is used; unlike AddItem there is no null check
             // on the singleton.
-            InventoryUIController.Instance.UpdateItemInInventory(slot, ItemCounts[type] > 0);
+            InventoryUIController.Instance.UpdateItemInInventory(slot, HasItem(type));
         }
 
         return true;

@@ -168,10 +168,13 @@ public class ClimbingTests : Game
     {
         Run("wait 2");
         MountainMapManager.Instance.CheckpointsHeights.Clear();
+        // A climber with no stamina system assigned respawns all the same.
+        Climber.Stamina = null;
         Grab("left", "Hold_0");
         float y = Element("Hold_0").transform.position.y;
         Run("release left", "wait 2");
         Assert.False(Climber.IsFalling);
+        Assert.Equal(HandState.Resting, Left.State);
         Assert.Equal(y, Element("Hold_0").transform.position.y, 3);
         Assert.Contains("Invalid checkpoint index: -1", Log);
     }
@@ -214,6 +217,11 @@ public class ClimbingTests : Game
         Assert.Contains("Lano is only visual and cannot be used.", Log);
         Assert.Contains("Helmet is passive and cannot be manually used.", Log);
         Assert.Equal(2, Count(Log, "Sound: ItemUse"));
+
+        // The helmet has no count: using it leaves it worn and its slot shown.
+        Assert.True(Items.TryUseItem(ItemType.Helma));
+        Assert.True(Items.HasItem(ItemType.Helma));
+        Assert.Contains("image SlotHelma", Screen());
     }
 
     [Fact]
