@@ -37,6 +37,8 @@ public class MountainMapManager : SingletonClass<MountainMapManager>
     [SerializeField]
     private float _backgroundHeight = 20f;
 
+    private float _backgroundColumnHeight;
+
     private int _highestCheckpointUnderPlayerIndex = 0;
 
     private float _highestCheckpointUnderPlayerHeight = 0f;
@@ -91,9 +93,10 @@ public class MountainMapManager : SingletonClass<MountainMapManager>
             }
         }
 
-        // The wrap distance must equal the full tile row width so a tile jumping across lands
-        // exactly one row length away with no gap or overlap.
+        // The wrap distance must equal the full tile row width (and column height) so a tile
+        // jumping across lands exactly one row length away with no gap or overlap.
         _backgroundWidth = (amountWide) * _backgroundSprite.bounds.size.x * _backgroundScale;
+        _backgroundColumnHeight = (amountHigh) * _backgroundSprite.bounds.size.y * _backgroundScale;
 		// A zero move applies the wrap rules once so tiles start inside the visible band.
 		MoveElements(Vector2.zero);
     }
@@ -155,17 +158,17 @@ public class MountainMapManager : SingletonClass<MountainMapManager>
             }
 
             // Wrap tiles vertically
-            if (tile.transform.position.y < -_backgroundHeight / 2f)
+            if (tile.transform.position.y < -_backgroundColumnHeight / 2f)
             {
-                tile.transform.position += new Vector3(0, _backgroundHeight, 0);
+                tile.transform.position += new Vector3(0, _backgroundColumnHeight, 0);
             }
-            else if (tile.transform.position.y > _backgroundHeight / 2f)
+            else if (tile.transform.position.y > _backgroundColumnHeight / 2f)
             {
-                tile.transform.position -= new Vector3(0, _backgroundHeight, 0);
+                tile.transform.position -= new Vector3(0, _backgroundColumnHeight, 0);
             }
         }
 
-        // Masks follow only vertical scroll and wrap within the same band height as the tiles.
+        // Masks follow only vertical scroll and wrap within the background band height.
         foreach (GameObject mask in MountainEdgeMasks)
         {
             mask.transform.position += new Vector3(0, delta.y, 0);

@@ -207,16 +207,16 @@ public class PlayerItemController : MonoBehaviour
         LeftHand.Release();
         RightHand.Release();
         
-        while (StatusEffects.OdsedkaActive)
+        // The rest lasts OdsedkaDuration seconds, or until CancelOdsedka stops it.
+        float elapsed = 0f;
+        while (StatusEffects.OdsedkaActive && elapsed < OdsedkaDuration)
         {
-            // Regen uses a fixed 12 per second; OdsedkaCommonRegenPerSecond and OdsedkaDuration
-            // are not read, so the rest lasts until CancelOdsedka.
-            StaminaSystem.RestoreCommon(12f * Time.deltaTime);
+            StaminaSystem.RestoreCommon(OdsedkaCommonRegenPerSecond * Time.deltaTime);
+            elapsed += Time.deltaTime;
             yield return null;
         }
 
-        // Runs only if OdsedkaActive is cleared elsewhere; CancelOdsedka stops the coroutine
-        // before this line.
+        StatusEffects.OdsedkaActive = false;
         _odsedkaRoutine = null;
     }
 

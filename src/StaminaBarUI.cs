@@ -25,16 +25,16 @@ public class StaminaBarUI : MonoBehaviour
     void Update()
     {
         float stamina = StaminaSystem.Instance.CommonStamina;
-        _maxStamina = StaminaSystem.Instance.MaxCommonStamina;
+        float maxStamina = StaminaSystem.Instance.MaxCommonStamina;
     
-        // Skips UI updates when stamina is unchanged; a change in the maximum alone is not picked
-        // up until stamina also moves.
-        if (Mathf.Approximately(stamina, _currentStamina))
+        // Skips UI updates when neither stamina nor its maximum changed.
+        if (Mathf.Approximately(stamina, _currentStamina) && Mathf.Approximately(maxStamina, _maxStamina))
         {
             return;
         }
 
         _currentStamina = stamina;
+        _maxStamina = maxStamina;
         // A maximum of zero gives NaN or infinity here.
         _staminaSlider.value = _currentStamina / _maxStamina;
         // The curve maps the 0 to 1 fill ratio to a blend weight, 0 giving the low colour and 1

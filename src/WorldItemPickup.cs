@@ -27,8 +27,8 @@ public class WorldItemPickup : MonoBehaviour
         PickedUp = true;
         itemController.AddItem(ItemType);
 
-        // Always deactivates; HideOnPickup is not read.
-        gameObject.SetActive(false);
+        if (HideOnPickup)
+            gameObject.SetActive(false);
         return true;
     }
 }

@@ -105,7 +105,7 @@ public class WorldTests : Game
         foreach (SpriteRenderer tile in map.GetComponentsInChildren<SpriteRenderer>())
         {
             Assert.InRange(tile.transform.position.x, -20f, 20f);
-            Assert.InRange(tile.transform.position.y, -10f, 10f);
+            Assert.InRange(tile.transform.position.y, -20f, 20f);
         }
     }
 
