@@ -165,7 +165,7 @@ public class HandController : MonoBehaviour
                 return;
         }
 
-        SingletonClass<AudioManager>.Instance.PlaySFX("GrabStone");
+        AudioManager.Instance.PlaySFX("GrabStone");
 
         _currentGrip = grip;
         _currentGripData = grip.Data;
@@ -195,7 +195,7 @@ public class HandController : MonoBehaviour
                 return;
         }
 
-        SingletonClass<AudioManager>.Instance.PlaySFX("GrabStoneBetter");
+        AudioManager.Instance.PlaySFX("GrabStoneBetter");
 
         _currentGrip = null;
         _currentGripData = RawRockData;

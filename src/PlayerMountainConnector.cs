@@ -67,14 +67,14 @@ public class PlayerMountainConnector : MonoBehaviour
             return;
 
         int underPlayerIndex =
-            SingletonClass<MountainMapManager>.Instance
+            MountainMapManager.Instance
                 .GetCheckpointUnderPlayerIndex();
 
         if (underPlayerIndex < 0)
             return;
 
         float checkpointHeight =
-            SingletonClass<MountainMapManager>.Instance
+            MountainMapManager.Instance
                 .GetCheckpointHeightByIndex(underPlayerIndex);
 
         float heightError =
@@ -97,7 +97,7 @@ public class PlayerMountainConnector : MonoBehaviour
         
         // Lines the checkpoint up exactly with the player's feet, removing any leftover error up
         // to the tolerance.
-        SingletonClass<MountainMapManager>.Instance
+        MountainMapManager.Instance
             .MoveCheckpointToScreenY(
                 checkpointIndex,
                 PlayerGroundPoint.position.y
@@ -116,7 +116,7 @@ public class PlayerMountainConnector : MonoBehaviour
         if (InvertDelta)
             finalDelta = -finalDelta;
 
-        SingletonClass<MountainMapManager>.Instance.MoveElements(finalDelta);
+        MountainMapManager.Instance.MoveElements(finalDelta);
 
         // The hands get the opposite of the map's movement; ApplyWorldDelta subtracts it, so
         // bare-rock grips move along with the map.
@@ -126,7 +126,7 @@ public class PlayerMountainConnector : MonoBehaviour
     
     private float GetCheckpointHeight(int checkpointIndex)
     {
-        return SingletonClass<MountainMapManager>.Instance
+        return MountainMapManager.Instance
             .GetCheckpointHeightByIndex(checkpointIndex);
     }
 
@@ -138,7 +138,7 @@ public class PlayerMountainConnector : MonoBehaviour
     private void HandleFallDelta(Vector2 delta)
     {
         // Fall deltas are used as they are, without the multiplier or the inversion.
-        SingletonClass<MountainMapManager>.Instance.MoveElements(delta);
+        MountainMapManager.Instance.MoveElements(delta);
 
         LeftHand.ApplyWorldDelta(-delta);
         RightHand.ApplyWorldDelta(-delta);
@@ -146,13 +146,13 @@ public class PlayerMountainConnector : MonoBehaviour
     
     private int GetCurrentCheckpointIndex()
     {
-        return SingletonClass<MountainMapManager>.Instance
+        return MountainMapManager.Instance
             .GetCheckpointUnderPlayerIndex();
     }
     
     private void HandleCheckpointRespawn(int checkpointIndex)
     {
-        SingletonClass<MountainMapManager>.Instance
+        MountainMapManager.Instance
             .MoveCheckpointToScreenY(
                 checkpointIndex,
                 PlayerGroundPoint.position.y

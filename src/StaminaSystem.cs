@@ -27,7 +27,7 @@ public class StaminaSystem : SingletonClass<StaminaSystem>
         // A failed payment takes nothing and only plays a sound.
         if (CommonStamina < amount)
         {
-            SingletonClass<AudioManager>.Instance.PlaySFX("NoStamina");
+            AudioManager.Instance.PlaySFX("NoStamina");
             return false;
         }
 
