@@ -29,9 +29,9 @@ public class FallingDangerScript : MonoBehaviour
         if (_moving)
         {
             if(IsVertical)
-                this.transform.position += Vector3.down * FallingSpeed * Time.deltaTime;
+                transform.position += Vector3.down * FallingSpeed * Time.deltaTime;
             else
-                this.transform.position += Vector3.left * FallingSpeed * Time.deltaTime;
+                transform.position += Vector3.left * FallingSpeed * Time.deltaTime;
         }
         
     }

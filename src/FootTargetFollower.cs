@@ -29,8 +29,8 @@ public class FootTargetFollower : MonoBehaviour
         if (hipToFoot.magnitude > MaxDistanceFromHip)
         {
             idealFootPos =
-                (Vector3)((Vector2)Hip.position +
-                hipToFoot.normalized * MaxDistanceFromHip);
+                (Vector2)Hip.position +
+                hipToFoot.normalized * MaxDistanceFromHip;
         }
 
         float distanceToIdeal =

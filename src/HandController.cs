@@ -87,7 +87,7 @@ public class HandController : MonoBehaviour
 
         // The shoulder is preferred when set; otherwise the body anchor is the center of reach.
         Vector2 reachOrigin =
-            (Vector2)(Shoulder != null ? Shoulder.position : BodyAnchor.position);
+            Shoulder != null ? Shoulder.position : BodyAnchor.position;
 
         Vector2 toTarget =
             (Vector2)Target.position - reachOrigin;
@@ -95,7 +95,7 @@ public class HandController : MonoBehaviour
         if (toTarget.magnitude > MaxArmReach)
         {
             Target.position =
-                (Vector3)(reachOrigin + toTarget.normalized * MaxArmReach);
+                reachOrigin + toTarget.normalized * MaxArmReach;
         }
     }
 
@@ -104,7 +104,7 @@ public class HandController : MonoBehaviour
         if (State != HandState.Aiming) return;
 
         Vector2 reachOrigin =
-            (Vector2)(Shoulder != null ? Shoulder.position : BodyAnchor.position);
+            Shoulder != null ? Shoulder.position : BodyAnchor.position;
 
         Vector2 toTarget =
             (Vector2)worldPosition - reachOrigin;

@@ -74,9 +74,9 @@ public class MountainMapManager : SingletonClass<MountainMapManager>
         int amountWide = Mathf.CeilToInt(Width / (_backgroundSprite.bounds.size.x * _backgroundScale)) + 2;
         int amountHigh = Mathf.CeilToInt(_backgroundHeight / (_backgroundSprite.bounds.size.y * _backgroundScale)) + 2;
 
-        for (int x = 0; x < (amountWide); x++)
+        for (int x = 0; x < amountWide; x++)
         {
-            for (int y = 0; y < (amountHigh); y++)
+            for (int y = 0; y < amountHigh; y++)
             {
                 GameObject tile = new GameObject(string.Format("BackgroundTile_{0}_{1}", x, y));
                 tile.transform.parent = this.transform;
@@ -95,8 +95,8 @@ public class MountainMapManager : SingletonClass<MountainMapManager>
 
         // The wrap distance must equal the full tile row width (and column height) so a tile
         // jumping across lands exactly one row length away with no gap or overlap.
-        _backgroundWidth = (amountWide) * _backgroundSprite.bounds.size.x * _backgroundScale;
-        _backgroundColumnHeight = (amountHigh) * _backgroundSprite.bounds.size.y * _backgroundScale;
+        _backgroundWidth = amountWide * _backgroundSprite.bounds.size.x * _backgroundScale;
+        _backgroundColumnHeight = amountHigh * _backgroundSprite.bounds.size.y * _backgroundScale;
 		// A zero move applies the wrap rules once so tiles start inside the visible band.
 		MoveElements(Vector2.zero);
     }
