@@ -116,7 +116,7 @@ public class ClimberController : MonoBehaviour
         Mode = PlayerMode.Climbing;
         if (Items != null)
         {
-            // Starting to climb cancels whatever the item controller calls the odsedka.
+            // Starting to climb ends a rest on the odsedka.
             Items.CancelOdsedka();
         }
     }

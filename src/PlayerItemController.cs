@@ -237,7 +237,7 @@ public class PlayerItemController : MonoBehaviour
     }
     private void UseTycinka()
     {
-        // The second argument is passed as false; what it controls is up to StaminaSystem.
+        // Raises only the maximum; current stamina is not refilled to it.
         StaminaSystem.IncreaseMaxCommonStamina(tycinkaMaxCommonIncrease, false);
 
         Debug.Log("Tycinka used: increased max common stamina.");
