@@ -197,14 +197,7 @@ public class ClimberController : MonoBehaviour
 
     private void RespawnAtCheckpoint()
     {
-        Mode = PlayerMode.Grounded;
-        if (Stamina != null)
-        {
-            Stamina.RefillStamina();
-        }
-
-        LeftHand.ForceReleaseToRest();
-        RightHand.ForceReleaseToRest();
+        ReachCheckpoint();
 
         OnCheckpointRespawn?.Invoke(_fallCheckpointIndex);
     }
