@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -117,8 +116,7 @@ public class ClimbingTests : Game
         Assert.False(Climber.IsClimbing);
         Assert.Equal(3f, Stamina.CommonStamina);
         Assert.Contains("slider StaminaSlider: value 0.03", Screen());
-        Image fill = (Image)typeof(StaminaBarUI).GetField("_sliderFill", BindingFlags.Instance | BindingFlags.NonPublic)
-            .GetValue(Object.FindFirstObjectByType<StaminaBarUI>());
+        Image fill = Private<Image>(Object.FindFirstObjectByType<StaminaBarUI>(), "_sliderFill");
         Assert.Equal(0.97f, fill.color.r, 3);
         Assert.Equal(0.03f, fill.color.g, 3);
     }

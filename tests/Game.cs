@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -37,6 +38,11 @@ public abstract class Game : IDisposable
     protected static ClimberController Climber => UnityEngine.Object.FindFirstObjectByType<ClimberController>();
     protected static StaminaSystem Stamina => StaminaSystem.Instance;
     protected static PlayerItemController Items => UnityEngine.Object.FindFirstObjectByType<PlayerItemController>();
+
+    protected static T Private<T>(object target, string field)
+    {
+        return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+    }
 
     protected static int Count(string text, string part) => text.Split(part).Length - 1;
 

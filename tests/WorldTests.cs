@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -9,11 +8,6 @@ using Xunit;
 /// </summary>
 public class WorldTests : Game
 {
-    private static T Private<T>(object target, string field)
-    {
-        return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
-    }
-
     private static FallingDangerScript Spawn(string prefab)
     {
         GameObject hazard = Object.Instantiate(Private<GameObject>(EnemySpawnManager.Instance, prefab));
